@@ -942,7 +942,7 @@ namespace Zakladi
 				if (game.state[y*game.w+x].treasure) continue;
 				if (i==1 && x == player1.x && y == player1.y)
 					continue;
-				if (i == 1)
+				if (i == 0)
 					{ player1.x = x; player1.y = y; }
 				else
 					{ player2.x = x; player2.y = y; }
