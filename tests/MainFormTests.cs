@@ -202,7 +202,6 @@ namespace Zakladi.Tests
 				Answer(a, b, Toward(p[0], p[1], target), "QVR 0 0");
 				if (Distance(p[0], p[1], target) > 1)
 					continue;
-				left.Remove(target);
 				Assert.Equal(Points(score1 + 1), Text("labTocke1"));
 				Assert.Equal(Points(total1 + 1), Text("labTockeSkupaj1"));
 				Assert.Equal(Points(score2), Text("labTocke2"));
