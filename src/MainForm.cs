@@ -1072,12 +1072,13 @@ namespace Zakladi
 		private void EnsurePbMainBuffer(Graphics g)
 		{
 			int w = pbMain.Width, h = pbMain.Height;
-			// The off-screen bitmap is rebuilt only when the picture box size changes. bmG is
-			// disposed and recreated with it.
+			// The off-screen bitmap is rebuilt only when the picture box size changes. The old
+			// bitmap and bmG are disposed, then both are recreated.
 			if (bm == null || bm.Width != w || bm.Height != h)
 			{
-				bm = new Bitmap(w, h, g);
 				if (bmG != null) bmG.Dispose();
+				if (bm != null) bm.Dispose();
+				bm = new Bitmap(w, h, g);
 				bmG = Graphics.FromImage(bm);
 			}
 		}
@@ -1093,12 +1094,14 @@ namespace Zakladi
 		{
 			int U = pbMain_unit;
 			// The +1 covers the closing grid line at the right and bottom edges.
-			g.FillRectangle(new SolidBrush(pbMain.BackColor), xFrom*U, yFrom*U, cxGrid*U+1, cyGrid*U+1);
+			using (SolidBrush b = new SolidBrush(pbMain.BackColor))
+				g.FillRectangle(b, xFrom*U, yFrom*U, cxGrid*U+1, cyGrid*U+1);
 			Pen p = new Pen(Color.Black, 1.0f);
 			for (int x=xFrom; x<=xFrom+cxGrid; x++)
 				g.DrawLine(p, U*x, U*yFrom, U*x, U*(yFrom+cyGrid));
 			for (int y=yFrom; y<=yFrom+cyGrid; y++)
 				g.DrawLine(p, U*xFrom, U*y, U*(xFrom+cxGrid), U*y);
+			p.Dispose();
 			for (int y=yFrom; y<yFrom+cyGrid; y++)
 				for (int x=xFrom; x<xFrom+cxGrid; x++)
 			{
@@ -1115,7 +1118,8 @@ namespace Zakladi
 				else if (game.state[y*game.w+x].treasure)
 					{ isBlack = false; fieldColor = Color.FromArgb(255, 128, 0); }
 				if (!isBlack)
-					g.FillRectangle(new SolidBrush(fieldColor), x*U+1, y*U+1, U-1, U-1);
+					using (SolidBrush b = new SolidBrush(fieldColor))
+						g.FillRectangle(b, x*U+1, y*U+1, U-1, U-1);
 			}
 		}
 
@@ -1131,7 +1135,8 @@ namespace Zakladi
 			int width = pbMain.Width, height = pbMain.Height;
 			EnsurePbMainBuffer(e.Graphics);
 			Graphics g = bmG;
-			g.FillRectangle(new SolidBrush(pbMain.BackColor), 0, 0, width, height);
+			using (SolidBrush b = new SolidBrush(pbMain.BackColor))
+				g.FillRectangle(b, 0, 0, width, height);
 			if (game != null)
 			{
 				// The cell size in pixels fits the whole grid into the picture box and is never
