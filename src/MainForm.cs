@@ -976,10 +976,10 @@ namespace Zakladi
 			int i1 = player1.x + game.w*player1.y;
 			int i2 = player2.x + game.w*player2.y;
 			// The treasure is checked at the position after the move.
-			bool treasureOnOldPos1 = game.state[i1].treasure, treasureOnOldPos2 = game.state[i2].treasure;
+			bool treasureOnNewPos1 = game.state[i1].treasure, treasureOnNewPos2 = game.state[i2].treasure;
 			// If both land on the same treasure, it is split, one unit each, instead of two units
 			// for each.
-			if (treasureOnOldPos1 && treasureOnOldPos2 && i1 == i2)
+			if (treasureOnNewPos1 && treasureOnNewPos2 && i1 == i2)
 			{
 				player1.score ++;
 				player2.score ++;
@@ -988,12 +988,12 @@ namespace Zakladi
 			}
 			else
 			{
-				if (treasureOnOldPos1)
+				if (treasureOnNewPos1)
 				{
 					player1.score += 2;
 					player1.totalScore += 2;
 				}
-				if (treasureOnOldPos2)
+				if (treasureOnNewPos2)
 				{
 					player2.score += 2;
 					player2.totalScore += 2;
@@ -1001,9 +1001,9 @@ namespace Zakladi
 			}
 			// Treasures are cleared only after scoring, so both players can score on the same tile
 			// in one step.
-			if (treasureOnOldPos1) 
+			if (treasureOnNewPos1) 
 				game.state[i1].treasure = false;
-			if (treasureOnOldPos2) 
+			if (treasureOnNewPos2) 
 				game.state[i2].treasure = false;
 			game.nSteps++;
 			moveWaitFlag = false;
