@@ -1105,19 +1105,19 @@ namespace Zakladi
 			for (int y=yFrom; y<yFrom+cyGrid; y++)
 				for (int x=xFrom; x<xFrom+cxGrid; x++)
 			{
-				bool isBlack = true;
+				bool isEmpty = true;
 				Color fieldColor = Color.Black;
 				// When both players share a tile it is shown in magenta. Player colors take
 				// precedence over the treasure color.
 				if (x == player1.x && y == player1.y && x == player2.x && y == player2.y)
-					{ isBlack = false; fieldColor = Color.Magenta; }
+					{ isEmpty = false; fieldColor = Color.Magenta; }
 				else if (x == player1.x && y == player1.y)
-					{ isBlack = false; fieldColor = Color.Blue; }
+					{ isEmpty = false; fieldColor = Color.Blue; }
 				else if (x == player2.x && y == player2.y)
-					{ isBlack = false; fieldColor = Color.Red; }
+					{ isEmpty = false; fieldColor = Color.Red; }
 				else if (game.state[y*game.w+x].treasure)
-					{ isBlack = false; fieldColor = Color.FromArgb(255, 128, 0); }
-				if (!isBlack)
+					{ isEmpty = false; fieldColor = Color.FromArgb(255, 128, 0); }
+				if (!isEmpty)
 					using (SolidBrush b = new SolidBrush(fieldColor))
 						g.FillRectangle(b, x*U+1, y*U+1, U-1, U-1);
 			}
