@@ -892,8 +892,7 @@ namespace Zakladi
 			srvSocket.Blocking = false;
 			srvSocket.Bind(localEndPoint);
 			srvSocket.Listen(10);
-			AsyncCallback callback = new AsyncCallback(OnAsyncAccept);
-			srvSocket.BeginAccept(callback, srvSocket);
+			srvSocket.BeginAccept(new AsyncCallback(OnAsyncAccept), srvSocket);
 			timerNet.Enabled = true;
 			labAbout.Text = "Lov na zaklade 1.0\n3. 3. 2007";
 		}
